@@ -8,8 +8,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using InTheHand.Net;
-using InTheHand.Net.Sockets;
 
 namespace InTheHand.Net{
 	public class BluetoothAddress{
@@ -78,9 +76,9 @@ namespace InTheHand.Net.Sockets{
 				var body = new MemoryStream();
 				string name = null;
 				for(byte[] packet; (packet = Brecham.Obex.ObexPacket.Read(stream)) != null;){
-					byte[] reply = { 0xA0, 0, 3 };
+					byte[] reply = { 0xA0 /* Success */, 0, 3 };
 					if(packet.Length > MaxPacket)
-						reply[0] = 0xCD;
+						reply[0] = 0xCD; // Request Entity Too Large
 					else if(packet[0] == 0x80)
 						reply = new byte[]{ 0xA0, 0, 7, 0x10, 0, MaxPacket >> 8, MaxPacket & 0xFF };
 					else if((packet[0] & 0x7F) == 0x02){
@@ -93,7 +91,7 @@ namespace InTheHand.Net.Sockets{
 							}
 							if(id == 0x48 || id == 0x49) body.Write(packet, i + 3, length - 3);
 						}
-						if(packet[0] == 0x02) reply[0] = 0x90;
+						if(packet[0] == 0x02) reply[0] = 0x90; // Continue
 						else File.WriteAllBytes(Path.Combine(folder, name), body.ToArray());
 					}
 					stream.Write(reply, 0, reply.Length);

@@ -31,22 +31,22 @@ namespace Brecham.Obex{
 		}
 
 		public void Connect(ObexHeaderCollection headers){
-			byte[] response = Request(0x80, new byte[]{ 0x10, 0, (byte)(bufferSize >> 8), (byte)bufferSize }.Concat(headers.Bytes));
+			byte[] response = Request(0x80 /* Connect */, new byte[]{ 0x10, 0, (byte)(bufferSize >> 8), (byte)bufferSize }.Concat(headers.Bytes));
 			peerMaxPacket = response[5] << 8 | response[6];
 		}
 
 		public void PutFrom(Stream source, string name, string type, long length){
 			var headers = new ObexHeaderCollection();
 			byte[] encodedName = Encoding.BigEndianUnicode.GetBytes(name + "\0");
-			headers.Add(0x01, encodedName, encodedName.Length);
-			headers.Add((ObexHeaderId)0xC3, (int)length);
+			headers.Add(0x01 /* Name */, encodedName, encodedName.Length);
+			headers.Add((ObexHeaderId)0xC3 /* Length */, (int)length);
 			var chunk = new byte[peerMaxPacket];
 			for(bool final = false; !final; headers.Bytes.Clear()){
 				int room = peerMaxPacket - 6 - headers.Bytes.Count, count = 0;
 				for(int read; count < room && (read = source.Read(chunk, count, room - count)) > 0;) count += read;
 				final = count < room;
-				headers.Add(final ? 0x49 : 0x48, chunk, count);
-				Request(final ? 0x82 : 0x02, headers.Bytes);
+				headers.Add(final ? 0x49 /* End of Body */ : 0x48 /* Body */, chunk, count);
+				Request(final ? 0x82 : 0x02 /* Put */, headers.Bytes);
 			}
 		}
 
