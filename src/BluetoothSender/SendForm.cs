@@ -134,6 +134,9 @@ namespace BluetoothSender{
 					MessageBoxDefaultButton.Button1);	
 				statusLabel.Text = Base64TextDecoder.iw("");
 				sendMenuItem.Enabled = false;
+				if(client!=null){
+					client.Close();
+				}
 				client = null;
 				deviceInfos = null;
 				return;
@@ -152,6 +155,7 @@ namespace BluetoothSender{
 				this.Devices.Items[0].Selected=true;
 				statusLabel.Text = Base64TextDecoder.iw("UABsAGUAYQBzAGUAIABTAGUAbABlAGMAdAAgAGEAIABEAGUAdgBpAGMAZQA6AA==");
 			}
+			client.Close();
 			client = null;
 		}
 		 
@@ -226,6 +230,9 @@ namespace BluetoothSender{
 						MessageBoxIcon.Exclamation,
 						MessageBoxDefaultButton.Button1);
 
+					if(client!=null){
+						client.Close();
+					}
 					client = null;
 					stream = null;
 					return;
