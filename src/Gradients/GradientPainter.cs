@@ -15,14 +15,14 @@ namespace Gradients{
                         bounds.Right,bounds.Bottom,endColor
                     )
                 };
-            h.ag.GradientTriangle[] triangles= new 
-                h.ag.GradientTriangle[1]{
-                    new h.ag.GradientTriangle(0,1)
+            h.ag.GradientRect[] rectangles= new 
+                h.ag.GradientRect[1]{
+                    new h.ag.GradientRect(0,1)
                 };
             nint hdc= graphics.GetHdc();
 		    bool result = h.ag.hc(hdc,vertices, 
-			    (uint)vertices.Length,triangles, 
-			    (uint)triangles.Length, (uint)mode);
+			    (uint)vertices.Length,rectangles, 
+			    (uint)rectangles.Length, (uint)mode);
 		    graphics.ReleaseHdc(hdc);
 		    return result;
 	    }

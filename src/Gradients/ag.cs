@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 
 namespace h{
-	// GDI's GradientFill (msimg32.dll), its TRIVERTEX and, with two vertex indices, its GRADIENT_RECT.
+	// GDI's GradientFill (msimg32.dll), its TRIVERTEX and GRADIENT_RECT.
 	internal static class ag{
 		public struct GradientVertex{
 			public int x, y;
@@ -18,10 +18,10 @@ namespace h{
 			}
 		}
 
-		public struct GradientTriangle{
+		public struct GradientRect{
 			public uint upperLeft, lowerRight;
 
-			public GradientTriangle(uint upperLeft, uint lowerRight){
+			public GradientRect(uint upperLeft, uint lowerRight){
 				this.upperLeft = upperLeft;
 				this.lowerRight = lowerRight;
 			}
@@ -29,6 +29,6 @@ namespace h{
 
 		[DllImport("msimg32.dll", EntryPoint = "GradientFill")]
 		public static extern bool hc(nint hdc, GradientVertex[] vertices, uint vertexCount,
-			GradientTriangle[] mesh, uint meshCount, uint mode);
+			GradientRect[] mesh, uint meshCount, uint mode);
 	}
 }
